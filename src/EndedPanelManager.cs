@@ -61,7 +61,7 @@ public class EndedPanelManager : FinderBaseClass {
         }
         else
         {
-            asyncManager = (AsyncDirectMPRaceManager)SceneSingleton<RaceManager>.Instance;
+            asyncManager = (AsyncMPRaceManager)SceneSingleton<RaceManager>.Instance;
             if(asyncManager.AsyncMode == AsyncMPRaceManager.asyncMode.replay)
             {
                 StartCoroutine(delayedActivatePanel(win, 0.2f));
@@ -125,7 +125,7 @@ public class EndedPanelManager : FinderBaseClass {
 
         // Replays show only the label, then go straight back to the menu.
         if(RaceModesManager.mode != RaceModesManager.RaceModes.SinglePlayer 
-            && ((AsyncDirectMPRaceManager)SceneSingleton<RaceManager>.Instance).AsyncMode == AsyncMPRaceManager.asyncMode.replay)
+            && ((AsyncMPRaceManager)SceneSingleton<RaceManager>.Instance).AsyncMode == AsyncMPRaceManager.asyncMode.replay)
         {
             WaitPanel.Instance.ShowModal("label.loading", false);
             AsyncMPRaceManager m = (AsyncMPRaceManager)SceneSingleton<RaceManager>.Instance;

@@ -109,6 +109,8 @@ public class DistimoIP : InstantiatedSingleton<DistimoIP> {
 	}
 	
 	public DistimoIP setUserID (string userID) {
+		cls_DistimoAgent.CallStatic("setUserID", userID);
+		
 		return this;
 	}	
 }

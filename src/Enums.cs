@@ -1,0 +1,15 @@
+public class IPowerUp {
+
+	public enum powerUpType {
+		turbo,
+		shield,
+		missile,
+		oil
+	}
+}
+
+public enum MultiplayerDifficulty {
+	Easy,
+	Medium,
+	Hard
+}

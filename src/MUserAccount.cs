@@ -1,0 +1,10 @@
+/// <summary>
+/// The kinds of platform account a player logs in with.
+/// </summary>
+public class MUserAccount {
+
+	public enum AccountType {
+		LIVE,
+		GPLUS
+	}
+}
