@@ -1,8 +1,11 @@
 // Shared by the tests: one engine stand-in, so they run one at a time, each in a new game.
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
@@ -14,19 +17,38 @@ public abstract class Game : IDisposable
     protected readonly StringWriter Output = new StringWriter();
     protected readonly string DataPath = Path.Combine(Path.GetTempPath(), "program-tests-" + Guid.NewGuid().ToString("N"));
 
-    /// <summary>A new process, as far as the game can tell: no objects, no saved state, statics as at start.</summary>
+    private static readonly Dictionary<FieldInfo, object> initial = new Dictionary<FieldInfo, object>();
+
+    /// <summary>The static fields of the game as a new process starts with them.</summary>
+    static Game()
+    {
+        foreach (Type t in typeof(User).Assembly.GetTypes().Append(typeof(GooglePlayGames.PlayGamesPlatform))) {
+            if (t.ContainsGenericParameters) continue;
+            RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+                if (!f.IsLiteral && !f.IsInitOnly) initial[f] = Copy(f.GetValue(null));
+            }
+        }
+    }
+
+    private static object Copy(object value)
+    {
+        return value is IEnumerable && !(value is string) ? Activator.CreateInstance(value.GetType(), value) : value;
+    }
+
+    /// <summary>A new process, as far as the game can tell: no objects, statics as at start, the saved state in DataPath.</summary>
     protected Game()
     {
-        Loop.Reset();
         Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", DataPath);
-        foreach (Type t in typeof(User).Assembly.GetTypes().Concat(new[] { typeof(GooglePlayGames.PlayGamesPlatform) })) {
-            if (t.ContainsGenericParameters) continue;
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-                if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, null);
-            }
-            t.TypeInitializer?.Invoke(null, null);
-        }
+        Restart();
         Console.SetOut(Output);
+    }
+
+    /// <summary>Ends the game's process and starts it again on the same saved state.</summary>
+    protected static void Restart()
+    {
+        Loop.Reset();
+        foreach (KeyValuePair<FieldInfo, object> f in initial) f.Key.SetValue(null, Copy(f.Value));
     }
 
     public void Dispose()
