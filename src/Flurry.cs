@@ -10,8 +10,8 @@ public class Flurry : InstantiatedSingleton<Flurry> {
 	static string applicationKey = null;
 		
 	/// <summary>
-	/// Static and never cleared in this class, so StartSession reaches the agent at most once per
-	/// process, even across pauses and EndSession.
+	/// Set while a session is open, so StartSession reaches the agent once per session; EndSession
+	/// clears it, so a resume after a pause starts a new one.
 	/// </summary>
 	private static bool sessionStarted;
 
@@ -81,6 +81,7 @@ public class Flurry : InstantiatedSingleton<Flurry> {
 	}
 	
 	public Flurry EndSession() {
+		sessionStarted = false;
 		using(AndroidJavaClass ajc = new AndroidJavaClass("com.unity3d.player.UnityPlayer")) {
 			using(AndroidJavaObject activity = ajc.GetStatic<AndroidJavaObject>("currentActivity")) {
 				cls_FlurryAgent.CallStatic("onEndSession", activity);
