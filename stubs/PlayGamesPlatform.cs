@@ -13,7 +13,7 @@ namespace GooglePlayGames {
 			public Dictionary<string, string> meta;
 		}
 
-		private static readonly PlayGamesPlatform instance = new PlayGamesPlatform();
+		private static PlayGamesPlatform instance = new PlayGamesPlatform();
 
 		private bool signedIn;
 		private bool signedInInteractively;

@@ -31,9 +31,12 @@ public abstract class Game : IDisposable
         }
     }
 
+    /// <summary>A collection is copied; a single instance of a class with a private constructor is made anew.</summary>
     private static object Copy(object value)
     {
-        return value is IEnumerable && !(value is string) ? Activator.CreateInstance(value.GetType(), value) : value;
+        if (value is IEnumerable && !(value is string)) return Activator.CreateInstance(value.GetType(), value);
+        if (value != null && value.GetType().GetConstructor(BindingFlags.Instance | BindingFlags.NonPublic, Type.EmptyTypes) != null) return Activator.CreateInstance(value.GetType(), true);
+        return value;
     }
 
     /// <summary>A new process, as far as the game can tell: no objects, statics as at start, the saved state in DataPath.</summary>
