@@ -293,8 +293,8 @@ namespace UnityEngine
                 } catch (Exception e) {
                     failure = e.Message;
                 } finally {
-                    Interlocked.Decrement(ref Application.pendingRequests);
                     done = true;
+                    Interlocked.Decrement(ref Application.pendingRequests);
                 }
             });
         }
