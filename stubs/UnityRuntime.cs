@@ -19,7 +19,6 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float time { get; private set; }
-        public static float realtimeSinceStartup { get; private set; }
         public static int frameCount { get; private set; }
         public static float timeScale = 1f;
 
@@ -27,14 +26,13 @@ namespace UnityEngine
         {
             frameCount++;
             unscaledDeltaTime = seconds;
-            realtimeSinceStartup += seconds;
             deltaTime = seconds * timeScale;
             time += deltaTime;
         }
 
         internal static void Reset()
         {
-            deltaTime = unscaledDeltaTime = time = realtimeSinceStartup = 0f;
+            deltaTime = unscaledDeltaTime = time = 0f;
             timeScale = 1f;
         }
     }
@@ -112,8 +110,6 @@ namespace UnityEngine
             Values[key] = value;
             File.WriteAllLines(FilePath, values.Select(kv => Uri.EscapeDataString(kv.Key) + "\t" + Uri.EscapeDataString(kv.Value)));
         }
-
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
 
         public static int GetInt(string key, int defaultValue = 0)
         {
@@ -216,13 +212,7 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public float volume = 1f;
-        public AudioClip clip;
         public readonly List<AudioClip> played = new List<AudioClip>();
-
-        public void Play()
-        {
-            played.Add(clip);
-        }
 
         public void PlayOneShot(AudioClip clip)
         {
@@ -252,7 +242,7 @@ namespace UnityEngine
     }
 
     /// <summary>A real HTTP GET, or a POST with a form; file:// URLs are read from disk. Done in the background.</summary>
-    public class WWW : IDisposable
+    public class WWW
     {
         private static readonly HttpClient client = new HttpClient();
 
@@ -313,10 +303,6 @@ namespace UnityEngine
                 t.LoadImage(bytes);
                 return t;
             }
-        }
-
-        public void Dispose()
-        {
         }
     }
 }
