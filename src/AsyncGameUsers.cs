@@ -14,7 +14,7 @@ public class AsyncGameUsers : FinderBaseClass {
     void Start()
     {
         currentGame = AsyncDirectMPRaceManager.CurrentGame;
-        Manager = (AsyncDirectMPRaceManager)AsyncMPRaceManager.GetInstance();
+        Manager = AsyncMPRaceManager.GetInstance() as AsyncDirectMPRaceManager;
 
         // Without a direct game or a direct manager nothing is built or animated.
         if (currentGame == null || Manager == null)

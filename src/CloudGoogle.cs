@@ -161,7 +161,7 @@ public class CloudGoogle : Cloud {
 		if(!gettingAppFolder) {
 			gettingAppFolder = true;
 			
-			gPlay.getDir(folderName, delegate(Dictionary<string, string> folder) {
+			Action<Dictionary<string, string>> onFolder = delegate(Dictionary<string, string> folder) {
 				gettingAppFolder = false; // resetto variabile utilizzata x non chiamare il metodo piu volte
 				// Success requires a non-empty driveId. A null result or a missing or empty id
 				// counts as failure.
@@ -186,7 +186,9 @@ public class CloudGoogle : Cloud {
 						}
 					}
 				}
-			}, errorCallback);
+			};
+			// The plugin's error path ends the lookup as a failed result does.
+			gPlay.getDir(folderName, onFolder, delegate { onFolder(null); });
 		}
 	}
 	

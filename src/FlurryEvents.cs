@@ -378,21 +378,21 @@ public class FlurryEvents
 		// Friend races always report Easy, whatever difficulty is passed.
 		if (withFriend)
 			diff = MultiplayerDifficulty.Easy;
-		Dictionary<string, string> p = new Dictionary<string, string>()  { {"difficulty", diff.ToString()}, {"friend", withFriend.ToString()}, {"car", User.getCurrentCar().ToString()}, {"world", world.ToString()}, {"level", trackId.ToString()}, {"word-level", world + "-" + trackId} };
+		Dictionary<string, string> p = new Dictionary<string, string>()  { {"difficulty", diff.ToString()}, {"friend", withFriend.ToString()}, {"car", User.getCurrentCar().ToString()}, {"world", world.ToString()}, {"level", trackId.ToString()}, {"world-level", world + "-" + trackId} };
 		Flurry.Instance.LogEvent(firstRunToken + "mpRaceStart", getParams(p, true, true));
 		return this;
 	}
 	
 	public FlurryEvents mpRaceDone(bool withFriend, int world, int trackId)
 	{
-		Dictionary<string, string> p = new Dictionary<string, string>()  { {"friend", withFriend.ToString()}, {"car", User.getCurrentCar().ToString()}, {"world", world.ToString()}, {"level", trackId.ToString()}, {"word-level", world + "-" + trackId} };
+		Dictionary<string, string> p = new Dictionary<string, string>()  { {"friend", withFriend.ToString()}, {"car", User.getCurrentCar().ToString()}, {"world", world.ToString()}, {"level", trackId.ToString()}, {"world-level", world + "-" + trackId} };
 		Flurry.Instance.LogEvent(firstRunToken + "mpRaceDone", getParams(p, true, true));
 		return this;
 	}
 	
 	public FlurryEvents mpAbortRace(bool inGame, int world, int trackId)
 	{
-		Dictionary<string, string> p = new Dictionary<string, string>()  { {"inGame", inGame.ToString()}, {"car", User.getCurrentCar().ToString()}, {"world", world.ToString()}, {"level", trackId.ToString()}, {"word-level", world + "-" + trackId} };
+		Dictionary<string, string> p = new Dictionary<string, string>()  { {"inGame", inGame.ToString()}, {"car", User.getCurrentCar().ToString()}, {"world", world.ToString()}, {"level", trackId.ToString()}, {"world-level", world + "-" + trackId} };
 		Flurry.Instance.LogEvent(firstRunToken + "mpAbortedGame", getParams(p));
 		return this;
 	}

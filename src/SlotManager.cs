@@ -71,6 +71,10 @@ public static class SlotManager
 	
 	public static void buyNextLevel()
 	{
+		// At the top level there is nothing left to buy.
+		if(nextLevel() == User.getSlotLevel())
+			return;
+		
 		int cost = nextLevelCost();
 		
 		// Having exactly the cost is enough to buy.

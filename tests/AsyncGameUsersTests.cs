@@ -30,7 +30,7 @@ public class AsyncGameUsersTests : Game
         scene = Child(null, "scene");
         scene.SetActive(false);
         GameObject manager = Child(scene, "RaceManager");
-        if (directRace) manager.AddComponent<AsyncDirectMPRaceManager>(); else manager.AddComponent<RaceManager>();
+        if (directRace) manager.AddComponent<AsyncDirectMPRaceManager>(); else manager.AddComponent<AsyncMPRaceManager>();
         var mine = new RacePlayer { UserId = 7, Car = RacerCar("carA"), CustomTexture = custom };
         mine.Overvolt.FillOvervoltFromString("101");
         var game = new MDirectGame {

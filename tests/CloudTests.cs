@@ -79,6 +79,17 @@ public class CloudTests : Game
     }
 
     [Fact]
+    public void AFailedGoogleFolderLookupFailsItsCallerAndTheNextLookupRunsAgain()
+    {
+        Client.debug = false;
+        int failed = 0, listed = 0;
+        Cloud.Instance.getFiles(() => listed++, () => failed++);
+        PlayGamesPlatform.Instance.Authenticate(null, false);
+        Cloud.Instance.getFiles(() => listed++, () => failed++);
+        Assert.Equal((1, 1), (failed, listed));
+    }
+
+    [Fact]
     public void GoogleListingDeletesDelFilesKeepsARepeatedTitleOnceAndMetaShowsShareAndRename()
     {
         CloudGoogle cloud = (CloudGoogle)Open(false);

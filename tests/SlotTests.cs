@@ -35,13 +35,13 @@ public class SlotTests : Game
     [Fact]
     public void TheUnlimitedLevelIsTheTopAndAFurtherPurchaseKeepsIt()
     {
-        User.addUserMoney(40000);
+        User.addUserMoney(50000);
         SlotManager.buyNextLevel();
         SlotManager.buyNextLevel();
         Assert.True(SlotManager.isSlotUnlimited());
         Assert.Equal(2, SlotManager.nextLevel());
         SlotManager.buyNextLevel();
-        Assert.Equal((2, 10000), (User.getSlotLevel(), User.getUserMoney()));
+        Assert.Equal((2, 20000), (User.getSlotLevel(), User.getUserMoney()));
     }
 
     [Fact]
