@@ -58,11 +58,11 @@ public class AsyncGameUsers : FinderBaseClass {
 
             // The car prefab is cloned for display, with its Car component disabled and race-only
             // assets hidden.
-            GameObject AIcar = (GameObject) GameObject.Instantiate(entity.GetCarGO());
-            if (AIcar.GetComponent<Car>() != null)
+            GameObject carModel = (GameObject) GameObject.Instantiate(entity.GetCarGO());
+            if (carModel.GetComponent<Car>() != null)
             {
-                AIcar.GetComponent<Car>().enabled = false;
-                RaceSpecificAssets rsa = AIcar.GetComponent<RaceSpecificAssets>();
+                carModel.GetComponent<Car>().enabled = false;
+                RaceSpecificAssets rsa = carModel.GetComponent<RaceSpecificAssets>();
                 rsa.DisableAll();
                 // Texture priority is the custom texture in memory, then a download from
                 // TextureUrl, else the prefab default.
@@ -80,23 +80,23 @@ public class AsyncGameUsers : FinderBaseClass {
                 }                
             }
 
-            AIcar.transform.parent = this.gameObject.transform;
-            AIcar.transform.localScale = getGO("car" + i).transform.localScale;
-            AIcar.transform.localPosition = getGO("car" + i).transform.localPosition;
+            carModel.transform.parent = this.gameObject.transform;
+            carModel.transform.localScale = getGO("car" + i).transform.localScale;
+            carModel.transform.localPosition = getGO("car" + i).transform.localPosition;
 
             // Keeps the placeholder's x and z tilt but zeroes the yaw; the rotation tween later
             // turns the model to the placeholder's full rotation.
             Vector3 eul = getGO("car" + i).transform.localRotation.eulerAngles;
             eul.y = 0;
-            AIcar.transform.localRotation = Quaternion.Euler(eul);
+            carModel.transform.localRotation = Quaternion.Euler(eul);
             // AnimatePanels finds the models by these names, so RefreshUsers must run before it.
-            AIcar.name = "carModel" + i;
-            foreach (Renderer r in AIcar.GetComponentsInChildren<Renderer>())
+            carModel.name = "carModel" + i;
+            foreach (Renderer r in carModel.GetComponentsInChildren<Renderer>())
             {
                 r.gameObject.layer = 10; //UIculling
             }
             // Particle emitters are switched off so the display model shows no effects.
-            foreach (ParticleEmitter p in AIcar.GetComponentsInChildren<ParticleEmitter>())
+            foreach (ParticleEmitter p in carModel.GetComponentsInChildren<ParticleEmitter>())
             {
                 p.enabled = false;
             }
@@ -149,12 +149,12 @@ public class AsyncGameUsers : FinderBaseClass {
             bigger.delay = 1.5f;
             tweeners.Add(bigger);
 
-            TweenRotation ts2 = TweenRotation.Begin(getGO("carModel" + index), 0.5f, getGO("car" + index).transform.rotation);
-            ts2.animationCurve = TweenAnimations.rebound;
-            ts2.delay = 1.5f;
-            tweeners.Add(ts2);
+            TweenRotation tr = TweenRotation.Begin(getGO("carModel" + index), 0.5f, getGO("car" + index).transform.rotation);
+            tr.animationCurve = TweenAnimations.rebound;
+            tr.delay = 1.5f;
+            tweeners.Add(tr);
 
-            ts2.AddOnFinished(() => {
+            tr.AddOnFinished(() => {
                 TweenAlpha alpha = TweenAlpha.Begin(bolt.gameObject, 1f, 1f);
             });
         }
