@@ -42,13 +42,13 @@ public class AsyncGameUsers : FinderBaseClass {
             UITexture utex = getTexture("player" + i + "/UserPhoto/Texture");
             RacePlayer entity = Manager.GetRacePlayerByUserId(u.ID);
             // The photo arrives asynchronously and replaces the texture only when one is returned.
-            u.AsyncGetUserProfileImage(new System.Action<Texture2D>(img =>
+            u.AsyncGetUserProfileImage(img =>
             {
                 if (img != null)
                 {
                     utex.mainTexture = img;
                 }
-            }));
+            });
 
             getLabel("player" + i + "/Name").text = u.username;
             getLabel("player" + i + "/Games").text = u.TournamentsPlayed.ToString();
@@ -112,14 +112,7 @@ public class AsyncGameUsers : FinderBaseClass {
 
     private void AnimatePanels()
     {
-        List<Vector3> destinationPositions = new List<Vector3>()
-        {
-           new Vector3(-800f, 62f, 0f),
-           new Vector3(800f, 62f, 0f),
-        };
-
         Vector3 finalPos = new Vector3(0f, 62f, 0f);
-        Vector3 biggerScale = new Vector3(1f, 0f, 1f);
 
         Vector3 carBiggerScale = new Vector3(30f, 30f, 30f);
 
@@ -155,7 +148,7 @@ public class AsyncGameUsers : FinderBaseClass {
             tweeners.Add(tr);
 
             tr.AddOnFinished(() => {
-                TweenAlpha alpha = TweenAlpha.Begin(bolt.gameObject, 1f, 1f);
+                TweenAlpha.Begin(bolt.gameObject, 1f, 1f);
             });
         }
 
