@@ -21,19 +21,17 @@ public class CloudGoogle : Cloud {
 	}
 	
 	public CloudGoogle () {
-		Authenticate(new Action< bool >(delegate(bool success) {
-			requestDriveSync(new Action(
+		Authenticate(delegate(bool success) {
+			requestDriveSync(
 				delegate {
 					D.L("Google Drive Sync done!");
 					refreshCars();
-				}
-			),
-			new Action(
+				},
 				delegate {
 					D.L("Google Drive Sync failed.");
 				}
-			));
-		}), true); // Silent authentication
+			);
+		}, true); // Silent authentication
 	}
 	
 	#region implemented abstract members of Cloud
