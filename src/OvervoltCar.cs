@@ -37,7 +37,7 @@ public class OvervoltCar {
     public string GetOvervoltStringFormat()
     {
         // Joins the three values as text, e.g. 1, 0, 1 gives "101".
-        return string.Empty + this.overvoltAcc + this.overvoltSpeed + this.overvoltHold + string.Empty;
+        return string.Empty + this.overvoltAcc + this.overvoltSpeed + this.overvoltHold;
     }
 
     public void SetOvervoltSkill(SkillType t) {
@@ -67,6 +67,6 @@ public class OvervoltCar {
                 count++;
             }
         }
-        return (float) count / (float) overs.Length;
+        return (float) count / overs.Length;
     }
 }
