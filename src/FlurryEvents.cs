@@ -399,13 +399,11 @@ public class FlurryEvents
 	
 	public FlurryEvents MultiPlayerTourney(bool withFriend)
 	{
-		Dictionary<string, string> p = new Dictionary<string, string>()  { { "friend", withFriend.ToString() } };
 		return this;
 	}
 	
 	public FlurryEvents MultiPlayerTourneyDone(bool withFriend)
 	{
-		Dictionary<string, string> p = new Dictionary<string, string>()  { { "friend", withFriend.ToString() } };
 		return this;
 	}
 	#endregion
